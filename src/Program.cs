@@ -54,7 +54,7 @@ namespace FastVideoConvertor
             Application.SetCompatibleTextRenderingDefault(false);
 
             LoadSettings();
-            Thread.CurrentThread.CurrentUICulture = new CultureInfo(sLanguageCode);
+            CultureInfo.DefaultThreadCurrentUICulture = Thread.CurrentThread.CurrentUICulture = new CultureInfo(sLanguageCode);
 
             if (!File.Exists(Path.Combine(Application.StartupPath, "ffmpeg.exe")))
             {

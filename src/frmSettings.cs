@@ -194,8 +194,7 @@ namespace FastVideoConvertor
     {
       try
       {
-        string LatestVersion = string.Empty;
-        Program.CheckForUpdate(out LatestVersion);
+        new frmDownload().ShowDialog(this);
       }
       catch (Exception)
       {
