@@ -208,6 +208,8 @@ namespace FastVideoConvertor
             {
                 //initialize the starting point
                 m_StartPoint = 0;
+                //a paused or cancelled download runs again
+                m_Stop = false;
                 //check if local file exists
                 if (m_Resume)
                 {
@@ -304,9 +306,14 @@ namespace FastVideoConvertor
 
                 //retrieve the response from the server
                 FileDownloadResponse = (HttpWebResponse)FileDownloadRequest.GetResponse();
+                //a server that ignores the range sends the whole file, which replaces the partial one
+                if (((HttpWebResponse)FileDownloadResponse).StatusCode != HttpStatusCode.PartialContent)
+                {
+                    arguments[2] = 0L;
+                }
 
-                //ask the server for the file size and store it
-                long fileSize = FileDownloadResponse.ContentLength + System.Convert.ToInt64(arguments[2]);
+                //ask the server for the file size and store it; -1 when the server does not tell it (chunked transfer)
+                long fileSize = FileDownloadResponse.ContentLength < 0 ? -1 : FileDownloadResponse.ContentLength + System.Convert.ToInt64(arguments[2]);
 
                 m_FileSize = fileSize;
                 //open stream to read file
@@ -336,7 +343,7 @@ namespace FastVideoConvertor
 
                     m_ReceiveSize = TargetStream.Length;
 
-                    int nProgress = System.Convert.ToInt32(TargetStream.Length * 100 / m_FileSize);
+                    int nProgress = m_FileSize > 0 ? System.Convert.ToInt32(TargetStream.Length * 100 / m_FileSize) : 0;
 
                     m_Progress = nProgress;
 
@@ -439,8 +446,8 @@ namespace FastVideoConvertor
                 }
                 else//in case the process is not to be cancelled and file is not sucessfully downloaded completly
                 {
-                    //verify completed file
-                    if (m_ReceiveSize != m_FileSize)
+                    //verify completed file, where its size is known
+                    if (m_FileSize >= 0 && m_ReceiveSize != m_FileSize)
                     {
                         Exception ex = new Exception();
                         m_DownloadState = enumDownloadState.ErrorOccured;

@@ -204,9 +204,13 @@ namespace FastVideoConvertor
 
                 if (m_DoNotChangeResolution)
                 {
-                    // The probed source size is used as the target. If the probe found none, this
-                    // is empty.
+                    // The probed source size is used as the target. If the probe found none, as for a
+                    // file without video, the frame size option is left out.
                     sResolution = sVideoResolution;
+                    if (string.IsNullOrEmpty(sResolution))
+                    {
+                        Params = Params.Replace(" -s {2}", string.Empty);
+                    }
                 }
 
                 // Built from the probed source size. The desired width and height are set below
@@ -235,9 +239,9 @@ namespace FastVideoConvertor
 
                 StartVideoConversion(sParams2);
 
-                // Polls every 100 ms. The loop ends only when oProcess_Exited clears the flag. A
-                // cancel kills the encoder, and its exit then clears the flag. oProcess is nulled
-                // so Kill is not repeated.
+                // Polls every 100 ms. The loop ends when oProcess_Exited clears the flag, or at once
+                // when the encoder did not start. A cancel kills the encoder, and its exit then
+                // clears the flag. oProcess is nulled so Kill is not repeated.
                 while (bProcessRunning)
                 {
                     Thread.Sleep(100);
@@ -285,6 +289,7 @@ namespace FastVideoConvertor
                 // from blocking on a full pipe.
                 String sOutput = oProcess.StandardError.ReadToEnd();
                 oProcess.WaitForExit();
+                oProcess.Dispose();
 
                 // The probe output is parsed line by line after the process has ended.
                 foreach (String sLine in sOutput.Split(new string[] { Environment.NewLine }, StringSplitOptions.None))
@@ -408,6 +413,8 @@ namespace FastVideoConvertor
             }
             catch (Exception oEx)
             {
+                // No encoder runs, so no exit will clear the flag.
+                bProcessRunning = false;
                 Program.oErrorLog.Write("CovertVideo", oEx.Message, "cVideoConvertor");
             }
         }
@@ -489,9 +496,9 @@ namespace FastVideoConvertor
 
                                         int nTotal = Convert.ToInt32(arTime[0]) * 3600 + Convert.ToInt32(arTime[1]) * 60 + Convert.ToInt32(arTime[2]);
 
-                                        // A zero time keeps the previous percentage but still
-                                        // reports progress.
-                                        if (nTotal > 0)
+                                        // A zero time, or no probed duration, keeps the previous
+                                        // percentage but still reports progress.
+                                        if (nTotal > 0 && m_VideoDuration > 0)
                                         {
                                             // Relative to the probed duration. 45 s of 90 s gives
                                             // 0.5 * 100 = 50. Convert.ToInt32 rounds to the

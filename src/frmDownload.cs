@@ -349,6 +349,7 @@ namespace FastVideoConvertor
 
                         oProcess.Start();
                         oProcess.WaitForExit();
+                        oProcess.Dispose();
                         CloseForm();
                     }
                     else
@@ -359,6 +360,12 @@ namespace FastVideoConvertor
                             EnableDisableBtn(btnRetry, true);
                         }
                     }
+                }
+                else
+                {
+                    // The list holds nothing to download (no ffmpeg entry): Close and Retry again.
+                    EnableDisableBtn(btnClose, true);
+                    EnableDisableBtn(btnRetry, true);
                 }
             }
             catch (Exception ex)

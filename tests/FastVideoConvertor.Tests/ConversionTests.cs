@@ -32,10 +32,10 @@ namespace FastVideoConvertor.Tests
         }
 
         /// <summary>Runs a conversion as frmMain sets it up and returns the last progress report.</summary>
-        private ProgressEventArgs Convert(string sSource, eConversonFormat eFormat, bool bKeepSize, bool bCancel)
+        private ProgressEventArgs Convert(string sSource, eConversonFormat eFormat, bool bKeepSize, bool bCancel, string sFFMpegPath = null)
         {
             cVideoConvertor oConvertor = new cVideoConvertor();
-            oConvertor.FFMpegPath = TestHelpers.FFMpegPath();
+            oConvertor.FFMpegPath = sFFMpegPath ?? TestHelpers.FFMpegPath();
             oConvertor.SelectedFileFullPath = sSource;
             oConvertor.DestinationPath = Path.Combine(sFolder, "out");
             Directory.CreateDirectory(oConvertor.DestinationPath);
@@ -92,6 +92,9 @@ namespace FastVideoConvertor.Tests
 
             Assert.Equal(eProgressState.eError, oLast.ProgressState);
             Assert.Equal(Properties.Resources.VideoDownload_ErrorOccured, oLast.ErrorText);
+
+            // An encoder that does not start ends the run too (Convert waits for ProcessExited).
+            Convert(MakeClip(1), eConversonFormat.eAVI, false, false, Path.Combine(sFolder, "missing-ffmpeg.exe"));
         }
 
         [Fact]

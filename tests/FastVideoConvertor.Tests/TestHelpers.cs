@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Windows.Forms;
 
@@ -25,6 +27,42 @@ namespace FastVideoConvertor.Tests
             string sFolder = Path.Combine(Path.GetTempPath(), "fvc-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(sFolder);
             return sFolder;
+        }
+
+        public static int FreePort()
+        {
+            TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
+            oListener.Start();
+            int nPort = ((IPEndPoint)oListener.LocalEndpoint).Port;
+            oListener.Stop();
+            return nPort;
+        }
+
+        /// <summary>
+        /// Answers every request at the returned address with status 200 and arBody, whatever its
+        /// Range; without a length (chunked) when bChunked.
+        /// </summary>
+        public static string Serve(byte[] arBody, bool bChunked)
+        {
+            HttpListener oListener = new HttpListener();
+            string sAddress = "http://127.0.0.1:" + FreePort() + "/";
+            oListener.Prefixes.Add(sAddress);
+            oListener.Start();
+            System.Threading.Thread oThread = new System.Threading.Thread(delegate ()
+            {
+                while (true)
+                {
+                    HttpListenerResponse oResponse = oListener.GetContext().Response;
+                    oResponse.SendChunked = bChunked;
+                    if (!bChunked)
+                        oResponse.ContentLength64 = arBody.Length;
+                    oResponse.OutputStream.Write(arBody, 0, arBody.Length);
+                    oResponse.Close();
+                }
+            });
+            oThread.IsBackground = true;
+            oThread.Start();
+            return sAddress;
         }
 
         public static T Field<T>(object oForm, string sName)

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -43,11 +42,7 @@ namespace FastVideoConvertor.Tests
         [Fact]
         public void CheckForUpdate_FailsWithAMessage_WhereNothingListens()
         {
-            TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
-            oListener.Start();
-            int nPort = ((IPEndPoint)oListener.LocalEndpoint).Port;
-            oListener.Stop();
-            Properties.Settings.Default["UpdateUrl"] = "http://localhost:" + nPort + "/updates.xml";
+            Properties.Settings.Default["UpdateUrl"] = "http://localhost:" + TestHelpers.FreePort() + "/updates.xml";
             try
             {
                 string sMessage;
@@ -63,17 +58,22 @@ namespace FastVideoConvertor.Tests
         /// <summary>Downloads sName from the stand-in into sFile and tells which event ended it.</summary>
         private static string Download(string sName, string sFile)
         {
+            return Download(new cFileDownloader(), new Uri(oServer, sName).ToString(), sFile);
+        }
+
+        private static string Download(cFileDownloader oDownloader, string sUrl, string sFile)
+        {
             string sEnd = null;
             ManualResetEvent oEnded = new ManualResetEvent(false);
-            cFileDownloader oDownloader = new cFileDownloader();
-            oDownloader.DownloadUrl = new Uri(oServer, sName).ToString();
+            oDownloader.DownloadUrl = sUrl;
             oDownloader.FileName = sFile;
             oDownloader.Resume = File.Exists(sFile);
             oDownloader.Complete += delegate { sEnd = "Complete"; oEnded.Set(); };
             oDownloader.DownloadError += delegate { sEnd = "DownloadError"; oEnded.Set(); };
+            oDownloader.Cancelled += delegate { sEnd = "Cancelled"; oEnded.Set(); };
             oDownloader.Start();
             Assert.True(oEnded.WaitOne(TimeSpan.FromSeconds(30)));
-            Assert.Equal(sEnd == "Complete" ? enumDownloadState.Completed : enumDownloadState.ErrorOccured, oDownloader.DownloadState);
+            Assert.Equal(sEnd == "Complete" ? enumDownloadState.Completed : sEnd == "Cancelled" ? enumDownloadState.Paused : enumDownloadState.ErrorOccured, oDownloader.DownloadState);
             return sEnd;
         }
 
@@ -92,6 +92,55 @@ namespace FastVideoConvertor.Tests
 
             Assert.Equal("Complete", Download(sInstaller, sFile));
             Assert.Equal(arServed, File.ReadAllBytes(sFile));
+
+            // A server that ignores the Range sends the whole file, and one that sends no length too.
+            foreach (bool bChunked in new bool[] { false, true })
+            {
+                File.WriteAllBytes(sFile, arServed.Take(10).ToArray());
+                Assert.Equal("Complete", Download(new cFileDownloader(), TestHelpers.Serve(arServed, bChunked), sFile));
+                Assert.Equal(arServed, File.ReadAllBytes(sFile));
+            }
+        }
+
+        [Fact]
+        public void FileDownloader_PausedDownload_RunsAgainOnStart()
+        {
+            string sFile = Path.Combine(TestHelpers.NewFolder(), "ffmpeg.exe");
+            string sUrl = new Uri(oServer, "ffmpeg.exe").ToString();
+            cFileDownloader oDownloader = new cFileDownloader();
+            oDownloader.Pause = true;
+            Assert.Equal("Cancelled", Download(oDownloader, sUrl, sFile));
+
+            oDownloader.Pause = false;
+            Assert.Equal("Complete", Download(oDownloader, sUrl, sFile));
+            Assert.True(File.ReadAllBytes(TestHelpers.FFMpegPath()).SequenceEqual(File.ReadAllBytes(sFile)));
+        }
+
+        [Fact]
+        public void Updater_ForFFMpeg_EnablesCloseAndRetry_WhenTheListHoldsNoFFMpeg()
+        {
+            byte[] arList = Encoding.UTF8.GetBytes("<updates><update><type>0</type><version>1.0.0.0</version></update></updates>");
+            Properties.Settings.Default["UpdateUrl"] = TestHelpers.Serve(arList, false);
+            try
+            {
+                using (frmDownload oForm = new frmDownload())
+                {
+                    oForm.CheckFFmpeg = true;
+                    oForm.Show();
+                    DateTime dtEnd = DateTime.Now.AddSeconds(20);
+                    while (!TestHelpers.Field<Button>(oForm, "btnClose").Enabled && DateTime.Now < dtEnd)
+                    {
+                        Application.DoEvents();
+                        Thread.Sleep(50);
+                    }
+                    Assert.True(TestHelpers.Field<Button>(oForm, "btnClose").Enabled);
+                    Assert.True(TestHelpers.Field<Button>(oForm, "btnRetry").Enabled);
+                }
+            }
+            finally
+            {
+                Properties.Settings.Default.Reload();
+            }
         }
 
         [Fact]
