@@ -105,15 +105,15 @@ namespace FastVideoConvertor.Tests
         [Fact]
         public void FileDownloader_PausedDownload_RunsAgainOnStart()
         {
-            string sFile = Path.Combine(TestHelpers.NewFolder(), "ffmpeg.exe");
-            string sUrl = new Uri(oServer, "ffmpeg.exe").ToString();
+            string sFile = Path.Combine(TestHelpers.NewFolder(), sInstaller);
+            string sUrl = new Uri(oServer, sInstaller).ToString();
             cFileDownloader oDownloader = new cFileDownloader();
             oDownloader.Pause = true;
             Assert.Equal("Cancelled", Download(oDownloader, sUrl, sFile));
 
             oDownloader.Pause = false;
             Assert.Equal("Complete", Download(oDownloader, sUrl, sFile));
-            Assert.True(File.ReadAllBytes(TestHelpers.FFMpegPath()).SequenceEqual(File.ReadAllBytes(sFile)));
+            Assert.Equal(ServedInstaller(), File.ReadAllBytes(sFile));
         }
 
         [Fact]
