@@ -176,23 +176,22 @@ namespace FastVideoConvertor
                     sNewFileName = "{0}" + Path.GetExtension(m_SelectedFileFullPath);
                 }
 
-                String s1 = m_SelectedFileFullPath;
-                String s2 = Path.Combine(m_DestinationPath, Path.GetFileNameWithoutExtension(s1));
+                String sDestPathWithoutExtension = Path.Combine(m_DestinationPath, Path.GetFileNameWithoutExtension(m_SelectedFileFullPath));
 
-                String sDestFilepath = string.Format(sNewFileName, s2);
+                String sDestFilepath = string.Format(sNewFileName, sDestPathWithoutExtension);
 
                 if (File.Exists(sDestFilepath))
                 {
                     // The format string adds -y, which makes the encoder overwrite. A timestamp is
                     // appended so an existing file is kept. The timestamped name is not checked
                     // again.
-                    sDestFilepath = string.Format(sNewFileName, s2 + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss_tttt"));
+                    sDestFilepath = string.Format(sNewFileName, sDestPathWithoutExtension + DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss_tttt"));
                 }
                 String sResolution = string.Empty;
 
                 // Probe run: input only, no output file. The encoder prints the stream and
                 // duration details to standard error and exits. GetInformation parses them.
-                String sParams = string.Format(" -i \"{0}\" -y", s1);
+                String sParams = string.Format(" -i \"{0}\" -y", m_SelectedFileFullPath);
 
                 bProcessRunning = true;
                 // Cleared before the probe because only the first matching stream line may set it.
@@ -231,13 +230,13 @@ namespace FastVideoConvertor
                 }
 
                 // Placeholders in Params: {0} source file, {1} destination file, {2} frame size.
-                String sParams2 = string.Format(Params, m_SelectedFileFullPath, sDestFilepath, sResolution);
+                String sConversionParams = string.Format(Params, m_SelectedFileFullPath, sDestFilepath, sResolution);
 
                 // Set again because the probe's Exited handler cleared the flag when the probe
                 // ended.
                 bProcessRunning = true;
 
-                StartVideoConversion(sParams2);
+                StartVideoConversion(sConversionParams);
 
                 // Polls every 100 ms. The loop ends when oProcess_Exited clears the flag, or at once
                 // when the encoder did not start. A cancel kills the encoder, and its exit then
@@ -375,8 +374,7 @@ namespace FastVideoConvertor
         {
             try
             {
-                String sData = e.Data;
-                ProcessInformationData(sData);
+                ProcessInformationData(e.Data);
             }
             catch (Exception oEx)
             {
@@ -449,8 +447,7 @@ namespace FastVideoConvertor
                 
                 if (ProgressChanged != null)
                 {
-                    ProgressEventArgs oPeg = null ;
-                    oPeg = new ProgressEventArgs(nPercentage, m_ProgressState,sErrorText) ;
+                    ProgressEventArgs oPeg = new ProgressEventArgs(nPercentage, m_ProgressState, sErrorText);
                     ProgressChanged(this, oPeg);
                 }
             }
