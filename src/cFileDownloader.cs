@@ -269,7 +269,7 @@ namespace FastVideoConvertor
             //WebRequest from where the file is to be downloaded
             HttpWebRequest FileDownloadRequest = null;
             //Response of the above request
-            WebResponse FileDownloadResponse = null;
+            HttpWebResponse FileDownloadResponse = null;
             //Stream to read file
             Stream SourceStream = null;
             //Stream to write file
@@ -307,15 +307,13 @@ namespace FastVideoConvertor
                 //retrieve the response from the server
                 FileDownloadResponse = (HttpWebResponse)FileDownloadRequest.GetResponse();
                 //a server that ignores the range sends the whole file, which replaces the partial one
-                if (((HttpWebResponse)FileDownloadResponse).StatusCode != HttpStatusCode.PartialContent)
+                if (FileDownloadResponse.StatusCode != HttpStatusCode.PartialContent)
                 {
                     arguments[2] = 0L;
                 }
 
                 //ask the server for the file size and store it; -1 when the server does not tell it (chunked transfer)
-                long fileSize = FileDownloadResponse.ContentLength < 0 ? -1 : FileDownloadResponse.ContentLength + System.Convert.ToInt64(arguments[2]);
-
-                m_FileSize = fileSize;
+                m_FileSize = FileDownloadResponse.ContentLength < 0 ? -1 : FileDownloadResponse.ContentLength + System.Convert.ToInt64(arguments[2]);
                 //open stream to read file
                 SourceStream = FileDownloadResponse.GetResponseStream();
 
@@ -343,16 +341,14 @@ namespace FastVideoConvertor
 
                     m_ReceiveSize = TargetStream.Length;
 
-                    int nProgress = m_FileSize > 0 ? System.Convert.ToInt32(TargetStream.Length * 100 / m_FileSize) : 0;
-
-                    m_Progress = nProgress;
+                    m_Progress = m_FileSize > 0 ? System.Convert.ToInt32(TargetStream.Length * 100 / m_FileSize) : 0;
 
                     if (ProgressChanged != null)
                     {
                         ProgressChanged(this, new ProgressChangedEventArgs(m_Progress, m_FileSize, m_ReceiveSize));
                     }
 
-                    if ((m_Cancel | m_Pause))
+                    if (m_Cancel || m_Pause)
                     {
                         m_Stop = true;
                     }

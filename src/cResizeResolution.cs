@@ -145,7 +145,7 @@ namespace FastVideoConvertor
             width = (int)(height * ratio);
             if (width % 2 != 0)
               width++;
-            ratioError = Math.Abs(100 * ((double)width / (double)height - ratio) / ratio);
+            ratioError = Math.Abs(100 * (width / height - ratio) / ratio);
             if (width % modular == 0)
             {
               if (noResFound)
@@ -184,7 +184,7 @@ namespace FastVideoConvertor
             height = (int)(width / ratio);
             if (height % 2 != 0)
               height++;
-            ratioError = Math.Abs(100 * ((double)width / (double)height - ratio) / ratio);
+            ratioError = Math.Abs(100 * (width / height - ratio) / ratio);
             if (height % modular == 0)
             {
               if (noResFound)
