@@ -76,16 +76,16 @@ namespace FastVideoConvertor
     /// </summary>
     private bool SaveSettings()
     {
-      bool triggered = false;
+      bool saved = false;
 
-      RegistryKey MyReg = Registry.CurrentUser.OpenSubKey("Software", true);
-      RegistryKey mykey = null, subKey = null;
+      RegistryKey softwareKey = Registry.CurrentUser.OpenSubKey("Software", true);
+      RegistryKey runKey = null, subKey = null;
       try
       {
-        if (MyReg != null)
+        if (softwareKey != null)
         {
           // CreateSubKey also opens an existing key, so saving again overwrites the values.
-          subKey = MyReg.CreateSubKey(String.Format("{0}\\{1}", Program.sApplicationCompany, Program.sApplicationProduct));
+          subKey = softwareKey.CreateSubKey(String.Format("{0}\\{1}", Program.sApplicationCompany, Program.sApplicationProduct));
           if (subKey != null)
           {
             subKey.SetValue("Location", txtLocation.Text);
@@ -95,20 +95,20 @@ namespace FastVideoConvertor
             subKey.Close();
             // Nulled so the finally block does not close it a second time.
             subKey = null;
-            mykey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true);
-            if (mykey != null)
+            runKey = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run", true);
+            if (runKey != null)
             {
               if (chkStartup.Checked)
               {
-                mykey.SetValue(Program.sApplicationProductWithoutSpace, Application.ExecutablePath);
+                runKey.SetValue(Program.sApplicationProductWithoutSpace, Application.ExecutablePath);
               }
               else
               {
                 // false: no error when the entry does not exist.
-                mykey.DeleteValue(Program.sApplicationProductWithoutSpace, false);
+                runKey.DeleteValue(Program.sApplicationProductWithoutSpace, false);
               }
             }
-            triggered = true;
+            saved = true;
           }
         }
       }
@@ -123,18 +123,18 @@ namespace FastVideoConvertor
           subKey.Close();
           subKey = null;
         }
-        if (MyReg != null)
+        if (softwareKey != null)
         {
-          MyReg.Close();
-          MyReg = null;
+          softwareKey.Close();
+          softwareKey = null;
         }
-        if (mykey != null)
+        if (runKey != null)
         {
-          mykey.Close();
-          mykey = null;
+          runKey.Close();
+          runKey = null;
         }
       }
-      return triggered;
+      return saved;
     }
 
     private void btnSave_Click(object sender, EventArgs e)
